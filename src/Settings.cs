@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using LORVARELConfig = com.beltelor.LORVARELLib.Utilities.LORVARELConfig;
+using LORVARELConfig = com.beltelor.LORVARELGame.LORVARELConfig;
 using LORVARELGame = com.beltelor.LORVARELGame.LORVARELGame;
 
 public class Settings
@@ -10,7 +10,7 @@ public class Settings
     /// </summary>
     public static float tooEarlyPenalty = 0;
 
-    public static string[] Cars = new string[] { "Cars/Car_1", "Cars/Car_1" };
+    public static string[] Cars = new string[] { "Cars/Car_1", "Cars/Car_2", "Cars/Car_3", "Cars/Car_4", "Cars/Car_5" };
 
     public static void init() {
         LoadFloat("game.too-early-penalty", f => {

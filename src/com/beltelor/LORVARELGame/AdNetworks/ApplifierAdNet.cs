@@ -1,7 +1,6 @@
-using com.beltelor.LORVARELGame.Tweak;
+using System;
 using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Debug;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;

@@ -1,9 +1,7 @@
 using System;
-using com.beltelor.LORVARELGame.Tweak;
 using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Debug;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
@@ -55,7 +53,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     ) {
       this.network = network;
       // Networks without video ads get a flag that stays false.
-      videoInterstalShowing = videoInterstitialShowing ?? RxRef.a(false);
+      videoInterstitalShowing = videoInterstitialShowing ?? RxRef.a(false);
       this.bannerFns = F.opt(bannerFns);
       this.interstitialFns = F.opt(interstitialFns);
       this.incentivizedFns = F.opt(incentivizedFns);
@@ -63,7 +61,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
     public AdNetwork network { get; private set; }
     public Option<BannerFns> bannerFns { get; protected set; }
-    public IRxVal<bool> videoInterstalShowing { get; protected set; }
+    public IRxVal<bool> videoInterstitalShowing { get; protected set; }
     public Option<InterstitialFns> interstitialFns { get; protected set; }
     public Option<IncentivizedFns> incentivizedFns { get; protected set; }
 

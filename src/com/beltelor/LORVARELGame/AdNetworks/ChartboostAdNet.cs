@@ -1,6 +1,5 @@
 using System;
 using ChartboostSDK;
-using com.beltelor.LORVARELGame.Tweak;
 using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;

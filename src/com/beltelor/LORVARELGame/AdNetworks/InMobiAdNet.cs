@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using com.beltelor.LORVARELGame.Tweak;
 using com.beltelor.LORVARELLib;
-using com.beltelor.LORVARELLib.Debug;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;

@@ -1,4 +1,3 @@
-using com.beltelor.LORVARELGame.Tweak;
 using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;

@@ -1,4 +1,3 @@
-using System;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
