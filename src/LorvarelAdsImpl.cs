@@ -67,8 +67,8 @@ public partial class LorvarelAdsImpl : LORVARELAds {
 
     midGameInterstitials = config.interstitials.flatMap(a => a.midgame);
     // Back-date the last interstitial so the global cooldown first expires at globalDelay: with
-    // globalCooldown 30 and globalDelay 20 this starts at -50, giving a next global show at -20.
-    lastInterstitial = config.interstitials.map(a => 0 - a.globalCooldown - a.globalDelay).getOrElse(() => int.MinValue);
+    // globalCooldown 30 and globalDelay 20 this starts at -10, giving a next global show at 20.
+    lastInterstitial = config.interstitials.map(a => 0 - a.globalCooldown + a.globalDelay).getOrElse(() => int.MinValue);
     globalCooldown = config.interstitials.map(a => a.globalCooldown).getOrElse(() => 0);
   }
 

@@ -21,15 +21,13 @@ public static class GoogleIABManager {
 }
 
 public static class IAP {
-  static readonly List<GooglePurchase> owned = new List<GooglePurchase>();
-
   /// <summary>Test only: when set, the next purchase succeeds (and then this is cleared).</summary>
   public static bool TestOnly_nextPurchaseSucceeds;
 
-  /// <summary>Test only: the account owns this product, as if bought before.</summary>
-  public static void TestOnly_addOwnedPurchase(string productId) => owned.Add(purchased(productId));
+  /// <summary>Test only: what the account owns; empty unless a test adds to it or a purchase succeeds.</summary>
+  public static readonly List<GooglePurchase> TestOnly_owned = new List<GooglePurchase>();
 
-  public static List<GooglePurchase> androidPurchasedItems => owned.ToList();
+  public static List<GooglePurchase> androidPurchasedItems => TestOnly_owned.ToList();
 
   /// <summary>No key is checked: billing is reported supported.</summary>
   public static void init(string androidPublicKey) {
@@ -52,13 +50,10 @@ public static class IAP {
       return;
     }
     TestOnly_nextPurchaseSucceeds = false;
-    owned.Add(purchased(productId));
+    TestOnly_owned.Add(new GooglePurchase { productId = productId, purchaseState = GooglePurchase.GooglePurchaseState.Purchased });
     Debug.Log("Billing: paid");
     completion(true, null);
   }
-
-  static GooglePurchase purchased(string productId) =>
-    new GooglePurchase { productId = productId, purchaseState = GooglePurchase.GooglePurchaseState.Purchased };
 
   /// <summary>A product described from its id alone, e.g. "x.inapp.car_4": "car_4".</summary>
   static IAPProduct product(string id) {
