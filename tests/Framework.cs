@@ -111,11 +111,10 @@ public class ConfigTests {
     """);
 
   [Fact]
-  public void DottedPathsReachNestedKeys_SubConfigsKeepTheirScope() {
+  public void DottedPathsReachNestedKeys_ErrorsNameTheFullPath() {
     Assert.Equal(3, c.getInt("a.b.n"));
     Assert.Equal(1.5f, c.getFloat("a.b.f"));
     var b = c.getSubConfig("a").getSubConfig("b");
-    Assert.Equal("a.b.", b.scope);
     Assert.Equal("x", b.getString("s"));
     Assert.Equal(new[] { "p", "q" }, c.optStringList("a.b.sl").orNull());
     var item = c.getSubConfigList("a.b.l")[0];

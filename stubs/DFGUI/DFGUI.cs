@@ -21,7 +21,9 @@ public class dfMouseEventArgs {
 }
 
 public class dfControl : MonoBehaviour {
+#pragma warning disable CS0067 // a double click is only a real user's
   public event MouseEventHandler Click, DoubleClick;
+#pragma warning restore CS0067
   public event PropertyChangedEventHandler<Vector2> SizeChanged;
 
   Vector2 size;
@@ -50,7 +52,6 @@ public class dfControl : MonoBehaviour {
   public float Height { get => size.y; set => Size = new Vector2(size.x, value); }
 
   public void OnClick(dfMouseEventArgs args) => Click?.Invoke(this, args);
-  public void OnDoubleClick(dfMouseEventArgs args) => DoubleClick?.Invoke(this, args);
 
   /// <summary>The first control of that name among the descendants, depth first.</summary>
   public dfControl Find(string name) {

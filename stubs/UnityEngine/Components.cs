@@ -27,15 +27,12 @@ namespace UnityEngine {
     public AudioClip clip;
     public bool loop;
     public float volume = 1;
-    public bool isPlaying { get; private set; }
 
     public void Play() {
-      isPlaying = true;
       Debug.Log($"Audio: playing {clip?.name}{(loop ? " (looping)" : "")} at volume {volume}");
     }
 
     public void Stop() {
-      isPlaying = false;
       Debug.Log($"Audio: stopped {clip?.name}");
     }
 

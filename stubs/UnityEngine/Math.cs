@@ -109,10 +109,6 @@ namespace UnityEngine {
     public static float Clamp01(float f) => Clamp(f, 0, 1);
   }
 
-  public static class Random {
-    static readonly System.Random random = new System.Random();
-    /// <summary>From min up to, not including, max.</summary>
-    public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
-    public static float value => (float) random.NextDouble();
-  }
+  /// <summary>Named by the project's imports; none of its members is called.</summary>
+  public static class Random {}
 }

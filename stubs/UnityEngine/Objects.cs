@@ -43,8 +43,6 @@ namespace UnityEngine {
       return o;
     }
 
-    public static T Instantiate<T>(T original) where T : Object => (T) Instantiate((Object) original);
-
     /// <summary>Destroys at once: a game object with its children, or one component.</summary>
     public static void Destroy(Object o) {
       if (!o) return;

@@ -18,7 +18,6 @@ namespace com.beltelor.LORVARELLib.Collection {
 
     public B this[A a] => aToB[a];
     public A this[B b] => bToA[b];
-    public int Count => aToB.Count;
 
     public IEnumerator<KeyValuePair<A, B>> GetEnumerator() => aToB.GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -11,8 +11,6 @@ namespace com.beltelor.LORVARELLib.Configuration {
   /// for a missing (or null) key and throw for a wrongly typed one.
   /// </summary>
   public interface IConfig {
-    /// <summary>The path of this config from the root, e.g. "game." ("" for the root).</summary>
-    string scope { get; }
     int getInt(string key);
     float getFloat(string key);
     bool getBool(string key);
@@ -37,7 +35,8 @@ namespace com.beltelor.LORVARELLib.Configuration {
       new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 
     readonly JsonElement root;
-    public string scope { get; }
+    /// <summary>The path of this config from the root, e.g. "game." ("" for the root).</summary>
+    readonly string scope;
 
     Config(JsonElement root, string scope) { this.root = root; this.scope = scope; }
 
