@@ -19,9 +19,10 @@ public class StoreTests {
   public void RequestProductDataPairsEachFetchedProductWithItsDefinition() {
     G.Reset();
     Data.FetchedProduct[] got = null;
-    new[] { new Data.ProductDef("ios.gold", "and.gold", 7, 150), Data.CARS[0] }.requestProductData(p => got = p);
-    Assert.Contains("Billing: product data for and.gold, com.beltelor.dragcoastracing.inapp.car_4", G.log.ToString());
-    Assert.Equal(new[] { "and.gold", "com.beltelor.dragcoastracing.inapp.car_4" }, got.Select(p => p.id));
+    var car = Data.CARS[0];
+    new[] { new Data.ProductDef("ios.gold", "and.gold", 7, 150), car }.requestProductData(p => got = p);
+    Assert.Contains($"Billing: product data for and.gold, {car.androidId}", G.log.ToString());
+    Assert.Equal(new[] { "and.gold", car.androidId }, got.Select(p => p.id));
     Assert.Equal(new[] { "gold", "car_4" }, got.Select(p => p.title));
     Assert.Equal(new[] { "price of gold", "price of car_4" }, got.Select(p => p.price));
     Assert.Equal(new[] { (7, 150), (4, 99) }, got.Select(p => (p.value, p.cost)));
