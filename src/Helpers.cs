@@ -249,7 +249,7 @@ public static class Helpers
                     IConfig s = c[i];
                     string path = s.getString("path");
                     dfControl ctrl = GetControlByPath(root, path);
-                    if (ctrl == null) return;
+                    if (ctrl == null) continue;
 
                     IConfig rectSubCfg = s.getSubConfig("rect");
 

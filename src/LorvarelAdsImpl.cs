@@ -19,6 +19,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
   private readonly Option<LORVARELConfig.Interstitials.Midgame> midGameInterstitials;
 
   private bool midGameInterstitialsRunning;
+  private int midGameInterstitialsStops;
   private int lastManualInterstitial;
   private int lastInterstitial;
   private Act refreshInterstitialFn = () => {};
@@ -172,7 +173,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
     // Each call advances the shared enumerator, so the next call for the same ad type resumes at
     // the following network rather than the first. maxTries caps one call at totalCount attempts,
     // so a run where every network fails stops instead of looping.
-    while (shown.isEmpty && networks.MoveNext() && tries < maxTries) {
+    while (shown.isEmpty && tries < maxTries && networks.MoveNext()) {
       tries++;
       var network = networks.Current;
       var success = tryFn(network);
@@ -214,21 +215,23 @@ public partial class LorvarelAdsImpl : LORVARELAds {
     return midGameInterstitials.isDefined;
   }
 
-  public void stopMidgameInterstitials() { midGameInterstitialsRunning = false; }
+  public void stopMidgameInterstitials() { midGameInterstitialsRunning = false; midGameInterstitialsStops++; }
 
   private IEnumerator midgameInterstitialsEnumerator(LORVARELConfig.Interstitials.Midgame mg) {
     float counter = 1;
+    // A stop ends this loop even if a later start sets the flag again before it wakes.
+    var stops = midGameInterstitialsStops;
 
     // The flag is set inside the coroutine, so calls made before its first step can start another
     // coroutine.
     midGameInterstitialsRunning = true;
-    while (midGameInterstitialsRunning) {
+    while (midGameInterstitialsRunning && stops == midGameInterstitialsStops) {
       // Waits grow linearly with counter and are capped: periodS 60, multiplier 1.5 and max 300
       // give 90, 180, 270, then 300 seconds.
       float wait = Math.Min(mg.periodS * counter * mg.counterMultiplier, mg.maxPeriodS);
       yield return new WaitForSeconds(wait);
       // Checked again after the wait so a stop during the wait skips the pending show.
-      if (midGameInterstitialsRunning) {
+      if (midGameInterstitialsRunning && stops == midGameInterstitialsStops) {
         showInterstitialImpl();
         counter += 1;
       }

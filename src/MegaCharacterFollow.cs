@@ -36,11 +36,11 @@ public class MegaCharacterFollow : MonoBehaviour
 
 			if ( rot )
 			{
-				// Samples a point just ahead of u, so tan minus npos points along the path in its
-				// direction of travel.
+				// Samples a point just ahead of u, in the path's space; tan minus npos taken into that
+				// space points along the path in its direction of travel.
 				Vector3 tan         = path.splines[0].InterpCurve3D(u + 0.001f, true, ref seg);
 				Quaternion quatOffset   = Quaternion.Euler(rotate);
-				Quaternion stumpRotation = Quaternion.LookRotation(tan - npos);
+				Quaternion stumpRotation = Quaternion.LookRotation(tan - path.transform.InverseTransformPoint(npos));
 				// The rotate offset is multiplied last, so it turns the character in its own
 				// frame.
 				transform.rotation      = path.transform.rotation * stumpRotation * quatOffset;

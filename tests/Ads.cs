@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELLib.Configuration;
@@ -46,19 +47,21 @@ public class BannerAdTests {
   }
 
   [Theory]
-  [InlineData(160, "BANNER")]
-  [InlineData(100, "IABBanner")]
-  public void TopBannerSizeFollowsTheScreenDiagonal(float dpi, string size) {
+  [InlineData(160, "BANNER", "Banner_320x50")]
+  [InlineData(100, "IABBanner", "Leaderboard")]
+  public void TopBannerSizeFollowsTheScreenDiagonal(float dpi, string size, string inMobiSize) {
     var ads = Ad.Make("""
-      "banner": {"type": "TOP", "start-index": 0, "networks": [{"name": "admob", "count": 1}]}
+      "banner": {"type": "TOP", "start-index": 0, "networks": [{"name": "admob", "count": 1}, {"name": "inmobi", "count": 1}]}
       """);
     Screen.dpi = dpi;
     try {
+      ads.showBanner();
       ads.showBanner();
     } finally {
       Screen.dpi = 160;
     }
     Assert.Equal(1, G.Logged($"AdMob: banner {size} at TopCenter"));
+    Assert.Equal(1, G.Logged($"InMobi: banner {inMobiSize} at TOP_CENTER"));
   }
 }
 
@@ -126,8 +129,12 @@ public class InterstitialTests {
       Assert.Equal(n, Ad.Shown);
     }
     ads.stopMidgameInterstitials();
+    Assert.True(ads.startMidgameInterstitials());
+    G.RunTo(21.5f);
+    Assert.Equal(5, Ad.Shown);
+    ads.stopMidgameInterstitials();
     G.RunTo(40);
-    Assert.Equal(4, Ad.Shown);
+    Assert.Equal(5, Ad.Shown);
   }
 }
 
@@ -145,6 +152,19 @@ public class RewardedTests {
     Assert.True(watched.value.orNull().rightValue.orNull());
     Assert.False(AudioListener.pause);
     Assert.False(ads.showIncentivized(AdNetwork.AdMob).isDefined);
+  }
+
+  [Fact]
+  public void ChartboostVideoDismissedBeforeItsEndGivesFalse() {
+    var ads = Ad.Make("""
+      "chartboost": {"app-id": "C", "app-signature": "S"},
+      "incentivized": {"start-index": 0, "networks": [{"name": "chartboost", "count": 1}]}
+      """);
+    Assert.False(ads.isIncentivizedAvailable().isDefined);
+    var watched = ads.showIncentivized().orNull();
+    var dismissed = typeof(ChartboostSDK.Chartboost).GetField("didDismissRewardedVideo", BindingFlags.NonPublic | BindingFlags.Static);
+    ((System.Action<ChartboostSDK.CBLocation>) dismissed.GetValue(null))(ChartboostSDK.CBLocation.Default);
+    Assert.Equal("Some(Right(False))", watched.value.ToString());
   }
 }
 

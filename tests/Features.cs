@@ -52,6 +52,7 @@ public class LayoutTests {
     G.Boot("""
       {"game": {
         "GUI": [
+          {"path": "StartScreen.Nothing", "rect": {"top": 1}},
           {"path": "StartScreen.Play", "rect": {"anchor": "Right|BOTTOM|bogus", "width": 100, "height": 50,
                                               "left": 5, "top": 6, "right": 10, "bottom": 20}},
           {"path": "StartScreen.Rate", "rect": {"top": 7}}],
@@ -170,6 +171,11 @@ public class PathFollowerTests {
     go.transform.position = new Vector3(30, 7, 10);
     Engine.Frame();
     Assert.Equal(new Vector3(20, 7, 20).ToString(), go.transform.position.ToString());
+    Assert.Equal(new Vector3(0.71f, 0, 0.71f).ToString(), go.transform.forward.ToString());
+    path.transform.position = new Vector3(0, 0, 200);
+    go.transform.position = new Vector3(30, 7, 210);
+    Engine.Frame();
+    Assert.Equal(new Vector3(20, 7, 220).ToString(), go.transform.position.ToString());
     Assert.Equal(new Vector3(0.71f, 0, 0.71f).ToString(), go.transform.forward.ToString());
     follow.rotate = new Vector3(0, 90, 0);
     Engine.Frame();

@@ -117,13 +117,15 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
       var incentivizedVideoWatched = F.none<FutureImpl<bool>>();
       Chartboost.didCompleteRewardedVideo += (loc, reward) => {
-        // The Chartboost future is only ever completed with true; a dismissed video does not
-        // complete it.
+        // A watched video completes the future with true; one dismissed before this completes it
+        // with false.
         incentivizedVideoWatched.each(_ => _.completeSuccess(true));
         incentivizedVideoWatched = F.none<FutureImpl<bool>>();
       };
 
       Chartboost.didDismissRewardedVideo += _ => {
+        incentivizedVideoWatched.each(f => f.completeSuccess(false));
+        incentivizedVideoWatched = F.none<FutureImpl<bool>>();
         // Queues the next rewarded video right after one is dismissed so a later check can
         // succeed.
         Chartboost.cacheRewardedVideo(CBLocation.Default);

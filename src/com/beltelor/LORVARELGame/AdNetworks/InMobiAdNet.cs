@@ -82,8 +82,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     }
 
     static InMobiAdSize getBannerSize() {
-      // Portrait uses the leaderboard size and landscape the 320x50 banner.
-      return LORVARELSettings.portrait ? InMobiAdSize.Leaderboard : InMobiAdSize.Banner_320x50;
+      // Tablets use the leaderboard size and phones the 320x50 banner.
+      return isTablet ? InMobiAdSize.Leaderboard : InMobiAdSize.Banner_320x50;
     }
 
     /// <summary>
