@@ -41,7 +41,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
             // We need to create game object for the callbacks 
             var callbackObject = new GameObject("applovin callbacks");
-            var callbacks = callbackObject.AddComponent<AppLovinCallbacks>();
+            callbackObject.AddComponent<AppLovinCallbacks>();
             // The listener is given only the object's name, so renaming the object breaks the link
             // to its callbacks.
             appLoving.setAdListener(callbackObject.name);
@@ -69,9 +69,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
                     }
                 )
             );
-            var bf = bannerFns.orNull();
             return F.some<IAdNetworkProvider>(
-                new AppLovinAdNet(AdNetwork.AppLovin, null, bf, interstitialFns.orNull(), null) 
+                new AppLovinAdNet(AdNetwork.AppLovin, null, bannerFns.orNull(), interstitialFns.orNull(), null) 
             );
         }
 

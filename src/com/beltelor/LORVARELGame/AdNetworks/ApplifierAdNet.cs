@@ -107,10 +107,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         );
       });
 
-      var interstitialNetOrNull = interstitialNet.orNull();
-
       return new ApplifierAdNet(
-        AdNetwork.Applifier, videoInterstitialShowing, null, interstitialNetOrNull, incentivizedNet.orNull()
+        AdNetwork.Applifier, videoInterstitialShowing, null, interstitialNet.orNull(), incentivizedNet.orNull()
       ).some<IAdNetworkProvider>();
     }
   }

@@ -72,8 +72,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     /// </summary>
     protected static bool isTablet {
       get {
-        var width = Screen.width / (float)Screen.dpi;
-        var height = Screen.height / (float) Screen.dpi;
+        var width = Screen.width / Screen.dpi;
+        var height = Screen.height / Screen.dpi;
         var scrDiagonal = Mathf.Sqrt(Mathf.Pow(width, 2) + Mathf.Pow(height, 2));
 
         return scrDiagonal >= 6;

@@ -150,11 +150,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         })
       ));
 
-      var interstitialNetOrNull = interstitialNet.orNull();
-
       return new ChartboostAdNet(
         AdNetwork.Chartboost, videoInterstitialPlaying, 
-        null, interstitialNetOrNull, incentivizedNet.orNull()
+        null, interstitialNet.orNull(), incentivizedNet.orNull()
       ).some<IAdNetworkProvider>();
     }
 

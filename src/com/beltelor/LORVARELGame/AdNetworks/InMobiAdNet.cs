@@ -73,10 +73,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         })
       ));
 
-      var bannerOrNull = banner.orNull();
-
       return new InMobiAdNet(
-        AdNetwork.InMobi, null, bannerOrNull, 
+        AdNetwork.InMobi, null, banner.orNull(), 
         interstitial.orNull()
       ).some<IAdNetworkProvider>();
     }

@@ -83,11 +83,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         return new IncentivizedFns(Vungle.isAdvertAvailable, showIncentivized);
       });
 
-      var interstitialFnsOrNull = interstitialFns.orNull();
-
       return F.some<IAdNetworkProvider>(new VungleAdNet(
         AdNetwork.Vungle, videoInterstitialPlaying,
-        interstitialFns: interstitialFnsOrNull,
+        interstitialFns: interstitialFns.orNull(),
         incentivizedFns: incentivizedFns.orNull()
       ));
     }
