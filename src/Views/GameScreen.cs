@@ -141,19 +141,19 @@ namespace Views
 			moveRpmArrow(0);
 			yield return new WaitForSeconds (0.2f);
 
-			Sounds.PlaySound("timersound");
+			Sounds.PlaySound(Sounds.AUDIO_COUNTDOWN);
 			AndroidVibrator.instance.vibrate(100);
 			counterLabel.Text = "3";
 			yield return new WaitForSeconds (1f);
-			Sounds.PlaySound("timersound");
+			Sounds.PlaySound(Sounds.AUDIO_COUNTDOWN);
 			AndroidVibrator.instance.vibrate(100);
 			counterLabel.Text = "2";
 			yield return new WaitForSeconds (1f);
-			Sounds.PlaySound("timersound");
+			Sounds.PlaySound(Sounds.AUDIO_COUNTDOWN);
 			AndroidVibrator.instance.vibrate(100);
 			counterLabel.Text = "1";
 			yield return new WaitForSeconds (1f);
-			Sounds.PlaySound("timersound");
+			Sounds.PlaySound(Sounds.AUDIO_COUNTDOWN);
 			AndroidVibrator.instance.vibrate(300);
 			counterLabel.Text = "Go!";
 			routines.RunAfter (1f, delegate() {
@@ -384,10 +384,10 @@ namespace Views
 
 			LORVARELGame.instance.analytics.Event("Level", level.ToString(), "Finished");
 			if (won) {
-				Sounds.PlaySound("cheer");
+				Sounds.PlaySound(Sounds.AUDIO_WIN);
 				LORVARELGame.instance.analytics.Event("Level", level.ToString(), "Won");
 			} else {
-				Sounds.PlaySound("boo");
+				Sounds.PlaySound(Sounds.AUDIO_LOSE);
 				LORVARELGame.instance.analytics.Event("Level", level.ToString(), "Lost");
 			}
 			
